@@ -111,6 +111,7 @@ namespace CurrencyX {
             about.ShowDialog(this);
 
             m_willExit = true;
+            m_trayIcon.Visible = false;
             Application.Exit();
         }
 
@@ -266,6 +267,7 @@ namespace CurrencyX {
             StreamReader streamReader = new StreamReader(stream);
 
             string htmlDoc = streamReader.ReadToEnd();
+            streamReader.Close();
             return htmlDoc;
         }
         #endregion
