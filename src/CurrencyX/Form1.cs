@@ -107,6 +107,10 @@ namespace CurrencyX {
         }
 
         public void ExitApp() {
+            if (InvokeRequired) {
+                Invoke(new MethodInvoker(ExitApp));
+                return;
+            }
             CAboutBox about = new CAboutBox(this);
             about.ShowDialog(this);
 
