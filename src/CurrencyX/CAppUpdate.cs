@@ -239,7 +239,7 @@ namespace CurrencyX
             try
             {
                 m_webRequest = System.Net.WebRequest.Create("http://www.google.com/ig/api?");
-                m_webRequest.GetResponse();
+                m_webRequest.GetResponse().Close();
             }
             catch (Exception ex)
             {
