@@ -22,9 +22,9 @@ namespace CurrencyX {
 
         #region Constructor & Initialize
         public CMainForm() {
-            _Update();
-
             InitializeComponent();
+
+            _Update();
 
             _InitOthers();
         }
