@@ -56,8 +56,13 @@ namespace CurrencyX.Tests {
             Environment.SetEnvironmentVariable("BROWSER_LOG", m_browserLog);
         }
 
+        /// <summary>
+        /// Whether the quote service was asked for these symbols (its log line can come a little late).
+        /// </summary>
         public bool Asked(string quotes) {
-            lock (m_log) return m_log.Any(l => l != null && l.Contains("hq.sinajs.cn/list=" + quotes + " "));
+            return CApp.Until(() => {
+                lock (m_log) return m_log.Any(l => l != null && l.Contains("hq.sinajs.cn/list=" + quotes + " "));
+            }, 2000);
         }
 
         public void Dispose() {
