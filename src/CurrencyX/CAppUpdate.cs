@@ -134,26 +134,35 @@ namespace CurrencyX
         /// <param name="ar">The asynchronous result of the request.</param>
         protected void _OnResponse(IAsyncResult ar)
         {
-            WebRequest request = (WebRequest)ar.AsyncState;
-            WebResponse response = request.EndGetResponse(ar);
-            Encoding encoding = System.Threading.Thread.CurrentThread.CurrentUICulture.Name.ToLower().Contains("zh") ? Encoding.GetEncoding("gb2312") : Encoding.GetEncoding("iso-8859-1");
-            Stream stream = response.GetResponseStream();
-            StreamReader reader = new StreamReader(stream, encoding);
-            Content = reader.ReadToEnd();
-            stream.Close();
-            StringBuilder remoteMessage = new StringBuilder();
-            this._FetchVersion(remoteMessage);
-            this._FetchLocation(remoteMessage);
-            this._FetchDescription(remoteMessage);
-            StringBuilder localMessage = new StringBuilder();
-            localMessage.AppendLine(this.Description);
-            localMessage.AppendLine();
-            localMessage.Append(">");
-            localMessage.AppendLine(c_currentVersion);
-            if (Version != null && !c_currentVersion.Equals(Version))
+            try
             {
-                MessageBox.Show(m_frmMain, localMessage.ToString(), "Update", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-                _OpenTheLocation();
+                WebRequest request = (WebRequest)ar.AsyncState;
+                WebResponse response = request.EndGetResponse(ar);
+                Encoding encoding = System.Threading.Thread.CurrentThread.CurrentUICulture.Name.ToLower().Contains("zh") ? Encoding.GetEncoding("gb2312") : Encoding.GetEncoding("iso-8859-1");
+                Stream stream = response.GetResponseStream();
+                StreamReader reader = new StreamReader(stream, encoding);
+                Content = reader.ReadToEnd();
+                stream.Close();
+                StringBuilder remoteMessage = new StringBuilder();
+                this._FetchVersion(remoteMessage);
+                this._FetchLocation(remoteMessage);
+                this._FetchDescription(remoteMessage);
+                StringBuilder localMessage = new StringBuilder();
+                localMessage.AppendLine(this.Description);
+                localMessage.AppendLine();
+                localMessage.Append(">");
+                localMessage.AppendLine(c_currentVersion);
+                if (Version != null && !c_currentVersion.Equals(Version))
+                {
+                    m_frmMain.Invoke(new MethodInvoker(() =>
+                    {
+                        MessageBox.Show(m_frmMain, localMessage.ToString(), "Update", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                        _OpenTheLocation();
+                    }));
+                }
+            }
+            catch
+            {
             }
         }
 
@@ -163,7 +172,7 @@ namespace CurrencyX
             try
             {
                 pro.StartInfo.FileName = "chrome.exe";
-                pro.StartInfo.Arguments = this.Location;
+                pro.StartInfo.Arguments = "\"" + this.Location + "\"";
                 pro.Start();
                 m_frmMain.m_mnuExit_Click(this, null);
             }
@@ -172,7 +181,7 @@ namespace CurrencyX
                 try
                 {
                     pro.StartInfo.FileName = "firefox.exe";
-                    pro.StartInfo.Arguments = this.Location;
+                    pro.StartInfo.Arguments = "\"" + this.Location + "\"";
                     pro.Start();
                     m_frmMain.m_mnuExit_Click(this, null);
                 }
@@ -181,7 +190,7 @@ namespace CurrencyX
                     try
                     {
                         pro.StartInfo.FileName = "iexplore.exe";
-                        pro.StartInfo.Arguments = this.Location;
+                        pro.StartInfo.Arguments = "\"" + this.Location + "\"";
                         pro.Start();
                         m_frmMain.m_mnuExit_Click(this, null);
                     }
@@ -243,8 +252,11 @@ namespace CurrencyX
             }
             catch (Exception ex)
             {
-                MessageBox.Show(m_frmMain, ex.Message, m_frmMain.Text, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-                m_frmMain.ExitApp();
+                m_frmMain.Invoke(new MethodInvoker(() =>
+                {
+                    MessageBox.Show(m_frmMain, ex.Message, m_frmMain.Text, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                    m_frmMain.ExitApp();
+                }));
             }
         }
     }

@@ -23,6 +23,8 @@ namespace CurrencyX {
         #region Constructor & Initialize
         public CMainForm() {
             InitializeComponent();
+            // The update thread hands its work to this window's thread: the window must exist.
+            CreateHandle();
 
             _Update();
 
@@ -128,7 +130,7 @@ namespace CurrencyX {
         }
 
         protected override void OnFormClosing(FormClosingEventArgs e) {
-            if (!m_willExit) {
+            if (!m_willExit && e.CloseReason == CloseReason.UserClosing) {
                 Visible = false;
                 e.Cancel = true;
                 Notify.ShowBalloonTip(1000, this.Text, 
@@ -181,8 +183,10 @@ namespace CurrencyX {
                 }
             }
             catch (Exception ex) {
+                m_timer.Stop();
                 MessageBox.Show(this, ex.Message, "Error", 
                                 MessageBoxButtons.OK, MessageBoxIcon.Error);
+                m_timer.Start();
             }
         }
 
@@ -190,7 +194,13 @@ namespace CurrencyX {
         private void _Update() {
             var thd = new Thread((obj) => {
                 var wp = new CAppUpdate(this);
+                MethodInvoker addVersion = () => {
                     Text += " " + wp.AssemblyVersion;
+                };
+                if (IsHandleCreated)
+                    BeginInvoke(addVersion);
+                else
+                    addVersion();
             });
             thd.SetApartmentState(ApartmentState.STA);
             thd.Start();
@@ -257,13 +267,17 @@ namespace CurrencyX {
         private Stream _GetWebStream(string countriesURL) {
             Cursor = Cursors.WaitCursor;
             Enabled = false;
-            m_webRequest = WebRequest.Create(countriesURL);
-            WebResponse webResponse = m_webRequest.GetResponse();
-            Stream stream = webResponse.GetResponseStream();
-            Enabled = true;
-            Cursor = Cursors.Default;
+            try {
+                m_webRequest = WebRequest.Create(countriesURL);
+                WebResponse webResponse = m_webRequest.GetResponse();
+                Stream stream = webResponse.GetResponseStream();
 
-            return stream;
+                return stream;
+            }
+            finally {
+                Enabled = true;
+                Cursor = Cursors.Default;
+            }
         }
 
         private string _GetDocument(string countriesURL) {

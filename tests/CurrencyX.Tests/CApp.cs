@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -63,6 +64,17 @@ namespace CurrencyX.Tests {
             return CApp.Until(() => {
                 lock (m_log) return m_log.Any(l => l != null && l.Contains("hq.sinajs.cn/list=" + quotes + " "));
             }, 2000);
+        }
+
+        /// <summary>
+        /// A proxy on a port where nothing listens.
+        /// </summary>
+        public WebProxy ClosedProxy() {
+            var closed = new TcpListener(IPAddress.Loopback, 0);
+            closed.Start();
+            var proxy = new WebProxy("127.0.0.1", ((IPEndPoint)closed.LocalEndpoint).Port);
+            closed.Stop();
+            return proxy;
         }
 
         public void Dispose() {
@@ -155,6 +167,13 @@ namespace CurrencyX.Tests {
         public static string MessageOf(Form messageBox) {
             return (string)messageBox.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)
                                      .GetValue(messageBox);
+        }
+
+        /// <summary>
+        /// The thread whose message loop runs a window.
+        /// </summary>
+        public static object ThreadOf(Control window) {
+            return window.Invoke(new Func<Thread>(() => Thread.CurrentThread));
         }
 
         public static void Close(Form dialog) {

@@ -1,9 +1,10 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -148,6 +149,22 @@ namespace CurrencyX.Tests {
                 Assert.True(CApp.Until(() => !error.Visible));
                 app.Click("m_btnSend");
                 Assert.Equal("7.86624997", _Value(app));
+
+                // The quote service is down: the window comes back usable, and the refresh waits
+                // while the message is open (here longer than one period).
+                WebRequest.DefaultWebProxy = m_stubs.ClosedProxy();
+                try {
+                    app.m_form.BeginInvoke(new MethodInvoker(() => app.Get<Button>("m_btnSend").PerformClick()));
+                    error = CApp.WaitForm(f => f.Text == "Error");
+                    Thread.Sleep(4500);
+                    CApp.Close(error);
+                    Assert.True(CApp.Until(() => !error.Visible));
+                    Assert.False(CApp.Until(() => Application.OpenForms.Cast<Form>().Any(f => f.Visible && f.Text == "Error"), 2000));
+                    app.Do(() => Assert.True(app.m_form.Enabled && app.m_form.Cursor == Cursors.Default));
+                }
+                finally {
+                    WebRequest.DefaultWebProxy = m_stubs.m_proxy;
+                }
             }
         }
 
@@ -155,6 +172,11 @@ namespace CurrencyX.Tests {
         public void HideToTray_CloseHidesAndDoubleClickShows() {
             using (var app = new CApp()) {
                 app.WaitUpdateCheck();
+                // Ending the session is not held back.
+                var shutdown = new FormClosingEventArgs(CloseReason.WindowsShutDown, false);
+                app.Do(() => typeof(CMainForm).GetMethod("OnFormClosing", BindingFlags.NonPublic | BindingFlags.Instance)
+                                              .Invoke(app.m_form, new object[] { shutdown }));
+                Assert.False(shutdown.Cancel);
                 app.Do(() => app.m_form.Close());
                 Assert.False(app.m_form.Visible);
                 Assert.False(app.Ended());
@@ -183,16 +205,36 @@ namespace CurrencyX.Tests {
         [Fact]
         public void Update_NewerVersionOpensTheBrowserAndEnds() {
             string same = File.ReadAllText(m_stubs.m_versionInfo);
-            File.WriteAllText(m_stubs.m_versionInfo, "version=1.1.0.0<br>location=http://updates.example/CurrencyX/setup-1.1.exe<br>"
+            File.WriteAllText(m_stubs.m_versionInfo, "version=1.1.0.0<br>location=http://updates.example/CurrencyX 1.1/setup-1.1.exe<br>"
                                                      + "description=Faster quotes<br>");
             try {
                 using (var app = new CApp()) {
                     Form update = CApp.WaitForm(f => f.Text == "Update");
                     Assert.Contains("Faster quotes", CApp.MessageOf(update));
+                    Assert.Same(CApp.ThreadOf(app.m_form), CApp.ThreadOf(update));
                     CApp.Close(update);
                     CApp.Close(CApp.WaitForm(f => f is CAboutBox));
                     Assert.True(app.Ended());
-                    Assert.Contains("http://updates.example/CurrencyX/setup-1.1.exe", File.ReadAllText(m_stubs.m_browserLog));
+                    Assert.Contains("http://updates.example/CurrencyX 1.1/setup-1.1.exe", File.ReadAllLines(m_stubs.m_browserLog));
+                }
+            }
+            finally {
+                File.WriteAllText(m_stubs.m_versionInfo, same);
+            }
+        }
+
+        [Fact]
+        public void Update_FailedVersionInfoChangesNothing() {
+            string same = File.ReadAllText(m_stubs.m_versionInfo);
+            File.Delete(m_stubs.m_versionInfo);
+            // The program's own process: a failure there would end it.
+            var psi = new ProcessStartInfo("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CurrencyX.exe"));
+            psi.UseShellExecute = false;
+            psi.EnvironmentVariables["http_proxy"] = m_stubs.m_proxy.Address.ToString();
+            try {
+                using (var program = Process.Start(psi)) {
+                    Assert.False(program.WaitForExit(3000));
+                    program.Kill();
                 }
             }
             finally {
@@ -202,14 +244,12 @@ namespace CurrencyX.Tests {
 
         [Fact]
         public void Update_FailedConnectivityCheckShowsWhyAndEnds() {
-            var closed = new TcpListener(IPAddress.Loopback, 0);
-            closed.Start();
-            WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", ((IPEndPoint)closed.LocalEndpoint).Port);
-            closed.Stop();
+            WebRequest.DefaultWebProxy = m_stubs.ClosedProxy();
             try {
                 using (var app = new CApp()) {
                     Form message = CApp.WaitForm(f => f.GetType().Name == "MessageBoxForm" && f.Text != "Error");
                     Assert.Contains("ConnectFailure", CApp.MessageOf(message));
+                    Assert.Same(CApp.ThreadOf(app.m_form), CApp.ThreadOf(message));
                     CApp.Close(message);
                     CApp.Close(CApp.WaitForm(f => f is CAboutBox));
                     Assert.True(app.Ended());
