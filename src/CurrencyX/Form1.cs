@@ -157,8 +157,7 @@ namespace CurrencyX {
             m_timer.Tick += (se, ev) => {
                             m_btnSend_Click(m_btnSend, null);
                 };
-            int  interval = 4000;
-            m_timer.Interval = interval;
+            m_timer.Interval = 4000;
             m_timer.Start();
         }
 
@@ -169,8 +168,7 @@ namespace CurrencyX {
                 if (!_TestBaseAndTargetNames())
                     return;
                 
-                double result = 0;
-                result = _Deal();
+                double result = _Deal();
 
                 if (m_result != result) {
                     Notify.ShowBalloonTip(2000, Text, 
@@ -209,7 +207,7 @@ namespace CurrencyX {
         private double _DealSpe(string type, double val) {
             switch (type) {
                 case "GBP": case "EUR": case "AUD":
-                    return Math.Round(1 / (double)val, m_round);
+                    return Math.Round(1 / val, m_round);
             }
             
             return val;
@@ -252,8 +250,8 @@ namespace CurrencyX {
             }    
             
             double result = Math.Round(
-                (double)(d_curTarget / d_curBase *
-                    (double)m_numAmount.Value), m_round);
+                d_curTarget / d_curBase *
+                    (double)m_numAmount.Value, m_round);
 
             m_lblValue.Text = result.ToString();
 
@@ -304,7 +302,6 @@ namespace CurrencyX {
 
         private void cmb_DrawItem(object sender, System.Windows.Forms.DrawItemEventArgs e) {
             
-            var g = e.Graphics;
             var rec = e.Bounds;
             var s = m_imageList.Images[0].Size;
             if (e.Index >= 0) {
