@@ -14,7 +14,7 @@ namespace CurrencyX
 {
     public class CAppUpdate
     {
-        #region Assembly Attribute Accessors
+        #region Version Info
         /// <summary>
         /// Get/Set the version symbols.
         /// </summary>

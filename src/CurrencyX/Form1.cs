@@ -47,16 +47,16 @@ namespace CurrencyX {
         }
 
         private void _InputCmb(ComboBox cmb) {
-            string[] sa = new string[]{"US", "EUR", "GBP", 
+            string[] currencies = new string[]{"US", "EUR", "GBP", 
                                         "AUD", "JPY", "CHF", 
                                         "CAD", "HKD", "USDCNY"};
             
-            foreach (string s in sa) {
-                if (s.Equals("USDCNY")) {
+            foreach (string currency in currencies) {
+                if (currency.Equals("USDCNY")) {
                     cmb.Items.Add("CNY");
                 }
                 else {
-                    cmb.Items.Add(s);
+                    cmb.Items.Add(currency);
                 }
             }
 
@@ -191,9 +191,9 @@ namespace CurrencyX {
         private string m_urlReq = "http://hq.sinajs.cn/list=";
         private void _Update() {
             var thd = new Thread((obj) => {
-                var wp = new CAppUpdate(this);
+                var appUpdate = new CAppUpdate(this);
                 MethodInvoker addVersion = () => {
-                    Text += " " + wp.AssemblyVersion;
+                    Text += " " + appUpdate.AssemblyVersion;
                 };
                 if (IsHandleCreated)
                     BeginInvoke(addVersion);
@@ -220,37 +220,37 @@ namespace CurrencyX {
                                                                     m_cmbTarget.Text;
 
             string sDoc = _GetDocument(m_urlReq + curTypeBase + "," + curTypeTarget);
-            string pattern = "var hq_str_" + curTypeBase + "=\""
+            string patternBase = "var hq_str_" + curTypeBase + "=\""
                             + @"(.)+,(.)+,(.)+,(.)+,(.)+,(.)+,(.)+,(.)+,(\d+(\.\d+){0,1})+,(.)+"
                             + "\";";
 
-            string pattern2 = "var hq_str_" + curTypeTarget + "=\""
+            string patternTarget = "var hq_str_" + curTypeTarget + "=\""
                                  + @"(.)+,(.)+,(.)+,(.)+,(.)+,(.)+,(.)+,(.)+,(\d+(\.\d+){0,1})+,(.)+"
                                     + "\";";
 
-            Match m1 = Regex.Match(sDoc, pattern, RegexOptions.IgnoreCase),
-                 m2 = Regex.Match(sDoc, pattern2, RegexOptions.IgnoreCase);
+            Match matchBase = Regex.Match(sDoc, patternBase, RegexOptions.IgnoreCase),
+                 matchTarget = Regex.Match(sDoc, patternTarget, RegexOptions.IgnoreCase);
 
-            double d_curBase = 0;
+            double rateBase = 0;
             if (m_cmbBase.Text.Equals("US")) {
-                d_curBase = 1;
+                rateBase = 1;
             }
             else {
-                d_curBase = _DealSpe(m_cmbBase.Text,
-                        Double.Parse(m1.Groups[9].Value, CultureInfo.InvariantCulture));
+                rateBase = _DealSpe(m_cmbBase.Text,
+                        Double.Parse(matchBase.Groups[9].Value, CultureInfo.InvariantCulture));
             }
 
-            double d_curTarget = 0;
+            double rateTarget = 0;
             if (m_cmbTarget.Text.Equals("US")) {
-                d_curTarget = 1;
+                rateTarget = 1;
             }
             else {
-                d_curTarget = _DealSpe(m_cmbTarget.Text,
-                        Double.Parse(m2.Groups[9].Value, CultureInfo.InvariantCulture));
+                rateTarget = _DealSpe(m_cmbTarget.Text,
+                        Double.Parse(matchTarget.Groups[9].Value, CultureInfo.InvariantCulture));
             }    
             
             double result = Math.Round(
-                d_curTarget / d_curBase *
+                rateTarget / rateBase *
                     (double)m_numAmount.Value, m_round);
 
             m_lblValue.Text = result.ToString();
@@ -262,11 +262,11 @@ namespace CurrencyX {
             return result;
         }
 
-        private Stream _GetWebStream(string countriesURL) {
+        private Stream _GetWebStream(string url) {
             Cursor = Cursors.WaitCursor;
             Enabled = false;
             try {
-                m_webRequest = WebRequest.Create(countriesURL);
+                m_webRequest = WebRequest.Create(url);
                 WebResponse webResponse = m_webRequest.GetResponse();
                 Stream stream = webResponse.GetResponseStream();
 
@@ -278,8 +278,8 @@ namespace CurrencyX {
             }
         }
 
-        private string _GetDocument(string countriesURL) {
-            Stream stream = _GetWebStream(countriesURL);
+        private string _GetDocument(string url) {
+            Stream stream = _GetWebStream(url);
             StreamReader streamReader = new StreamReader(stream);
 
             string htmlDoc = streamReader.ReadToEnd();
@@ -294,34 +294,34 @@ namespace CurrencyX {
         }
 
         private void m_btnChange_Click(object sender, EventArgs e) {
-            string curBefrore = m_cmbBase.Text;
-            string curTargetTmp = m_cmbTarget.Text;
-            m_cmbBase.SelectedIndex = m_cmbBase.Items.IndexOf(curTargetTmp);
-            m_cmbTarget.SelectedIndex = m_cmbTarget.Items.IndexOf(curBefrore);
+            string curBase = m_cmbBase.Text;
+            string curTarget = m_cmbTarget.Text;
+            m_cmbBase.SelectedIndex = m_cmbBase.Items.IndexOf(curTarget);
+            m_cmbTarget.SelectedIndex = m_cmbTarget.Items.IndexOf(curBase);
         }
 
         private void cmb_DrawItem(object sender, System.Windows.Forms.DrawItemEventArgs e) {
             
             var rec = e.Bounds;
-            var s = m_imageList.Images[0].Size;
+            var imageSize = m_imageList.Images[0].Size;
             if (e.Index >= 0) {
                 var font = new Font("Tahoma", 10, FontStyle.Bold);
-                string n = (string)((sender as ComboBox).Items[e.Index]);
+                string name = (string)((sender as ComboBox).Items[e.Index]);
                 StringFormat stringFormat = new StringFormat();
                 stringFormat.Alignment = StringAlignment.Near;
                 if (e.State == (System.Windows.Forms.DrawItemState.NoAccelerator |
                                 System.Windows.Forms.DrawItemState.NoFocusRect)) {
                     e.Graphics.FillRectangle(new SolidBrush(Color.LightBlue), rec);
                     m_imageList.Draw(e.Graphics, rec.Left, rec.Top, e.Index);
-                    e.Graphics.DrawString(n, font, new SolidBrush(Color.Black),
-                                          rec.Left + s.Width, rec.Top);
+                    e.Graphics.DrawString(name, font, new SolidBrush(Color.Black),
+                                          rec.Left + imageSize.Width, rec.Top);
                     e.DrawFocusRectangle();
                 }
                 else {
                         e.Graphics.FillRectangle(new SolidBrush(Color.Red), rec);
                         m_imageList.Draw(e.Graphics, rec.Left, rec.Top, e.Index);
-                        e.Graphics.DrawString(n, font, new SolidBrush(Color.Black),
-                                              rec.Left + s.Width, rec.Top);
+                        e.Graphics.DrawString(name, font, new SolidBrush(Color.Black),
+                                              rec.Left + imageSize.Width, rec.Top);
                         e.DrawFocusRectangle();
                 }
             }

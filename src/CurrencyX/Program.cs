@@ -38,9 +38,9 @@ namespace CurrencyX
             get 
             {
                 Process currentProcess = Process.GetCurrentProcess();
-                Process[] mutiProcess = Process.GetProcessesByName(currentProcess.ProcessName);
+                Process[] processes = Process.GetProcessesByName(currentProcess.ProcessName);
                 //Do we have the same process? 
-                foreach (Process process in mutiProcess)
+                foreach (Process process in processes)
                 {
                     if (currentProcess.Id != process.Id &&
                         Assembly.GetExecutingAssembly().Location.
