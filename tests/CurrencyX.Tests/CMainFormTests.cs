@@ -10,7 +10,7 @@ using Xunit;
 
 namespace CurrencyX.Tests {
     /// <summary>
-    /// The jobs of CurrencyX, run through CMainForm and CAppUpdate as the program joins them,
+    /// What CurrencyX does, run through CMainForm and CAppUpdate as Program.Main starts them,
     /// against the stand-in server (stubs/rates.txt: EUR 1.085, GBP 1.27, AUD 0.66 USD per unit;
     /// JPY 150.25, CHF 0.88, CAD 1.36, HKD 7.81, USDCNY 7.25 units per USD).
     /// </summary>
